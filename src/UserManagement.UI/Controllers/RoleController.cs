@@ -73,15 +73,15 @@ public class RoleController<TPermission> : IController where TPermission : BaseP
         );
     }
     private readonly EditListComponent<RoleEntry, UIRole, AggregateID<Role>>.Args EditListArgs = new(
-        totalEntryCount: () => Roles.Count(),
-        query: () => Roles,
-        renderFunc: args => args.Form?.Render(),
-        mergeFunc: r => [r.Name],
-        commandFunc: form => form.Apply(),
+        totalCountFunction: () => Roles.Count(),
+        listFunction: () => Roles,
+        renderPanel: args => args.Form?.Render(),
+        captionFunction: r => [r.Name],
+        applyCommand: form => form.Apply(),
         disableParams: new(uiRole => uiRole.Entry.IsDisabled, uiRole => new DisableRole(uiRole.Entry.RoleID), uiRole => new EnableRole(uiRole.Entry.RoleID)),
         deleteParams: new(e => e.IsClosed, (form, reason) => new CloseRole(form.Entry.RoleID, reason), null),
-        createParams: new(createFunc: () => new UIRole()),
-        entryToFormConverter: r => new UIRole(r),
+        createParams: new(createForm: () => new UIRole()),
+        createForm: r => new UIRole(r),
         columns: [
             new TableComponent<RoleEntry>.TextColumn(T.Title, r => r.Name, 15),
             new TableComponent<RoleEntry>.CheckboxColumn(T.Enabled, entry => !entry.IsDisabled, 10)

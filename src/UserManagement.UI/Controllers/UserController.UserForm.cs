@@ -1,14 +1,15 @@
 using System;
 using System.Linq;
 using ALBELOR.ContextComponents.UserManagement.BC.User.Command;
-using ALBELOR.ContextComponents.UserManagement.BC.Role.RoleProjection;
+using static ALBELOR.ContextComponents.UserManagement.BC.Role.RoleProjection;
 using ALBELOR.ContextComponents.UserManagement.BC.Role;
 using ALBELOR.ContextComponents.UserManagement.BC.User;
-using ALBELOR.ContextComponents.UserManagement.BC.User.UserProjection;
+using static ALBELOR.ContextComponents.UserManagement.BC.User.UserProjection;
 using ALBELOR.ES;
 using ALBELOR.MQ;
 using ALBELOR.MUI;
 using ALBELOR.UI.React;
+using DOM = ALBELOR.MUI.DOM;
 using ALBELOR.MUI.Form;
 
 namespace ALBELOR.ContextComponents.UserManagement.UI.Controllers 

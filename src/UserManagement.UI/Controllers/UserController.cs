@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using ALBELOR.ContextComponents.UserManagement.BC.User.Command;
-using ALBELOR.ContextComponents.UserManagement.BC.Role.RoleProjection;
+using ALBELOR.ContextComponents.UserManagement.BC.Role;
 using ALBELOR.ContextComponents.UserManagement.BC.User;
-using ALBELOR.ContextComponents.UserManagement.BC.User.UserProjection;
+using static ALBELOR.ContextComponents.UserManagement.BC.User.UserProjection;
 using ALBELOR.ES;
 using ALBELOR.MQ;
 using ALBELOR.MUI;
@@ -11,6 +11,7 @@ using ALBELOR.MUI.Components;
 using ALBELOR.MUI.Controller;
 using ALBELOR.MUI.Form;
 using ALBELOR.UI.React;
+using DOM = ALBELOR.MUI.DOM;
 
 
 namespace ALBELOR.ContextComponents.UserManagement.UI.Controllers 
