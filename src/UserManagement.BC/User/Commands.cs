@@ -61,11 +61,7 @@ public class RemoveUser(AggregateID<User> userID, string reason) : UserCommand(u
 
 public class UnRemoveUser(AggregateID<User> userID) : UserCommand(userID)
 {
-    public override void Execute()
-    {
-        Users.CheckName(this.Entry.Name);
-        this.Entry.IsRemoved = false;
-    }
+    public override void Execute() => this.Entry.IsRemoved = false;
 }
 
 public class LoginUser(AggregateID<User> userID, string? password, string machineID, string sessionHash, string? ip, bool stayLoggedIn, bool altPasswordOK)
