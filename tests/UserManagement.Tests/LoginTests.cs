@@ -87,15 +87,14 @@ public class LoginTests : ScreenTest
     }
 
     [Fact]
-    public void AltPasswordLogsInAnEnabledUser()
+    public void AltPasswordLogsInAUserButNotTheSystemUser()
     {
         var ann = Register("ann");
         this.Start(altPasswordCheck: p => p == "master");
         this.Enter("ann", "master", T.LoginVerb);
         Assert.Same(ann, CurrentUser);
-        new DisableUser(ann.UserID).Execute();
         this.Start(altPasswordCheck: p => p == "master");
-        this.Enter("ann", "master", T.LoginVerb);
+        this.Enter("system", "master", T.LoginVerb);
         Assert.Null(CurrentUser);
     }
 
