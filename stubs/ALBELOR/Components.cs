@@ -41,6 +41,8 @@ public static class EditListComponent<TEntry, TForm, TID> where TEntry : class w
 
         internal ICommand Remove(TForm form, string reason) => removeCommand(form, reason);
 
+        internal bool CanRestore => unRemoveCommand != null;
+
         internal ICommand? Restore(TForm form) => unRemoveCommand?.Invoke(form);
     }
 
@@ -88,7 +90,7 @@ public static class EditListComponent<TEntry, TForm, TID> where TEntry : class w
 
         private IEnumerable<VNode?> Buttons(TEntry entry)
             => deleteParams.IsRemoved(entry)
-                ? [deleteParams.Restore(this.Form!) == null ? null : this.Button("Restore", deleteParams.Restore)]
+                ? [deleteParams.CanRestore ? this.Button("Restore", deleteParams.Restore) : null]
                 : [this.Button(disableParams.IsDisabled(this.Form!) ? "Enable" : "Disable", disableParams.Toggle),
                    DOM.InputField("Reason", this.Reason, s => this.Reason = s),
                    this.Button("Remove", f => deleteParams.Remove(f, this.Reason))];
