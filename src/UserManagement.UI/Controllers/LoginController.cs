@@ -14,8 +14,8 @@ using ALBELOR.UI.React;
 
 public class LoginController<TSession> : IController where TSession : class
 {
-    private readonly Session<TSession> SessionFoo;
-    private ISessionInfo SessionInfo => this.SessionFoo;
+    private readonly Session<TSession> Session;
+    private ISessionInfo SessionInfo => this.Session;
     private readonly Action OnLogout;
     private readonly Func<String, Boolean>? AltPasswordCheck;
     private VNode? PasswordReference;
@@ -29,10 +29,10 @@ public class LoginController<TSession> : IController where TSession : class
         public String Username { get; set; }
         public String? UsernameErrorText { get; set; } = null;
 
-        public ALBELOR.MUI.Form.PasswordEditField Password { get; }
+        public PasswordEditField Password { get; }
         public String? PasswordErrorText { get; set; } = null;
 
-        public ALBELOR.MUI.Form.PasswordEditField ConfirmPassword { get; }
+        public PasswordEditField ConfirmPassword { get; }
 
         public bool StayLoggedIn { get; set; } = false;
 
@@ -43,9 +43,9 @@ public class LoginController<TSession> : IController where TSession : class
         }
     }
 
-    public LoginController(Session<TSession> sessionFoo, Action onLogout, Boolean useDebugAdmin = false, Func<String, Boolean>? altPasswordCheck = null)
+    public LoginController(Session<TSession> session, Action onLogout, Boolean useDebugAdmin = false, Func<String, Boolean>? altPasswordCheck = null)
     {
-        this.SessionFoo = sessionFoo;
+        this.Session = session;
         this.OnLogout = onLogout;
         if (TryGetKeepLoggedInUser(this.SessionInfo.ClientEnvironment.MachineId, out var userEntry))
             UserProjection.CurrentUser = userEntry;
@@ -88,7 +88,7 @@ public class LoginController<TSession> : IController where TSession : class
         return this.RenderLogin(extraButtons);
     }
 
-    private Action<KeyInfo> BuildOnKeyCommandActionHandler(Func<KeyInfo, CommandAction?> onKey) => (key) => this.SessionFoo.ExecHandlerFunc(onKey, key.Key);
+    private Action<KeyInfo> BuildOnKeyCommandActionHandler(Func<KeyInfo, CommandAction?> onKey) => (key) => this.Session.ExecHandlerFunc(onKey, key.Key);
 
     internal static VNode Wrapper(params VNode[] children)
         => ALBELOR.UI.React.DOM.Div(Styles.InputGroup & Styles.FormGroup, children);
@@ -154,9 +154,9 @@ public class LoginController<TSession> : IController where TSession : class
         var ip = this.SessionInfo.StartupInfo?.Request?.RealIP ?? this.SessionInfo.StartupInfo?.Request?.RemoteIP;
         if (ip != null)
         {
-            var x = ip.IndexOf(':');
-            if (x > 0)
-                ip = ip[..x];
+            var portIndex = ip.IndexOf(':');
+            if (portIndex > 0)
+                ip = ip[..portIndex];
         }
         var password = credentials.Password.Value;
         var altPasswordOK = this.AltPasswordCheck?.Invoke(password) ?? false;
