@@ -46,14 +46,14 @@ public static class EditListComponent<TEntry, TForm, TID> where TEntry : class w
         internal ICommand? Restore(TForm form) => unRemoveCommand?.Invoke(form);
     }
 
-    public class CreateParams(Func<TForm> createForm, bool canCreate = true, Func<ICommand, TID>? agrregateID = null, Func<TID, TEntry?>? function = null)
+    public class CreateParams(Func<TForm> createForm, bool canCreate = true, Func<ICommand, TID>? aggregateID = null, Func<TID, TEntry?>? entryFunction = null)
     {
         internal bool CanCreate => canCreate;
 
         internal TForm CreateForm() => createForm();
 
         internal TEntry? Created(ICommand command)
-            => agrregateID == null || function == null ? null : function(agrregateID(command is BatchCommand batch ? batch.First! : command));
+            => aggregateID == null || entryFunction == null ? null : entryFunction(aggregateID(command is BatchCommand batch ? batch.First! : command));
     }
 
     public class Args(Func<int> totalCountFunction, Func<IEnumerable<TEntry>> listFunction, Func<Args, VNode?> renderPanel,

@@ -38,18 +38,18 @@ public class Form<T>(T item, bool editMode = false, bool canDelete = false) : Fo
     public T Entry => item;
 }
 
-public class EditField<T>(Func<T> function, Func<string, T> stringToDataFunction, Func<T, ErroneousState>? checkFunction = null) : IFormPart
+public class EditField<T>(Func<T> valueFunction, Func<string, T> stringToDataFunction, Func<T, ErroneousState>? checkFunction = null) : IFormPart
 {
     private bool Changed;
     private T NewValue = default!;
 
     public T Value
     {
-        get => this.Changed ? this.NewValue : function();
+        get => this.Changed ? this.NewValue : valueFunction();
         set => (this.Changed, this.NewValue) = (true, value);
     }
 
-    public bool HasChanged => this.Changed && !Equals(this.NewValue, function());
+    public bool HasChanged => this.Changed && !Equals(this.NewValue, valueFunction());
     public ErroneousState State => checkFunction?.Invoke(this.Value) ?? ErroneousState.False;
     public bool IsErroneous => this.State.IsErroneous;
 
@@ -58,22 +58,22 @@ public class EditField<T>(Func<T> function, Func<string, T> stringToDataFunction
     public virtual VNode Render(string caption) => DOM.InputField(caption, this.Value?.ToString(), s => this.Value = stringToDataFunction(s), this.ErrorText);
 
     public VNode RenderWithOldValue(string caption)
-        => this.HasChanged ? DOM.Div(this.Render(caption), DOM.Text($"(was: {function()})")) : this.Render(caption);
+        => this.HasChanged ? DOM.Div(this.Render(caption), DOM.Text($"(was: {valueFunction()})")) : this.Render(caption);
 }
 
-public class BoolEditField(Func<bool> function, Func<bool, ErroneousState>? checkFunction = null) : EditField<bool>(function, bool.Parse, checkFunction)
+public class BoolEditField(Func<bool> valueFunction, Func<bool, ErroneousState>? checkFunction = null) : EditField<bool>(valueFunction, bool.Parse, checkFunction)
 {
     public override VNode Render(string caption) => DOM.CheckBox(caption, () => this.Value, b => this.Value = b);
 }
 
-public class PasswordEditField(Func<string?> function, Func<string?, ErroneousState>? checkFunction) : EditField<string?>(function, s => s, checkFunction)
+public class PasswordEditField(Func<string?> valueFunction, Func<string?, ErroneousState>? checkFunction) : EditField<string?>(valueFunction, s => s, checkFunction)
 {
     public override VNode Render(string caption) => DOM.InputField(caption, new string('*', this.Value?.Length ?? 0), s => this.Value = s, this.ErrorText);
 }
 
-public class FormList<T>(Func<IEnumerable<T>> function) : IEnumerable<T>, IFormPart where T : Form
+public class FormList<T>(Func<IEnumerable<T>> listFunction) : IEnumerable<T>, IFormPart where T : Form
 {
-    private readonly List<T> Forms = [.. function()];
+    private readonly List<T> Forms = [.. listFunction()];
 
     public bool HasChanged => this.Any(f => f.HasChanged);
     public bool IsErroneous => this.Any(f => f.IsErroneous);

@@ -43,11 +43,11 @@ namespace ALBELOR.ContextComponents.UserManagement.UI.Controllers
 
       public UserForm(UserEntry item) : base(item, editMode: false, canDelete: false)
       {
-        Name = new EditField<string>(function: () => Entry.Name,
+        Name = new EditField<string>(valueFunction: () => Entry.Name,
                                      stringToDataFunction: s => s,
                                      checkFunction: s => GetErroneousState(s));
 
-        Password = new EditField<string>(function: () => null, stringToDataFunction: s => s);
+        Password = new EditField<string>(valueFunction: () => null, stringToDataFunction: s => s);
 
         UserInfoForm = new UserInfoForm(item);
 

@@ -22,19 +22,19 @@ namespace ALBELOR.ContextComponents.UserManagement.UI.Controllers
 
       public UserInfoForm(UserEntry user) : base(user, editMode: false, canDelete: false)
       {
-        FirstName = new EditField<string>(function: () => Entry.Info?.FirstName,
+        FirstName = new EditField<string>(valueFunction: () => Entry.Info?.FirstName,
                                           stringToDataFunction: s => s);
 
-        LastName = new EditField<string>(function: () => Entry.Info?.LastName,
+        LastName = new EditField<string>(valueFunction: () => Entry.Info?.LastName,
                                           stringToDataFunction: s => s);
 
-        Email = new EditField<string>(function: () => Entry.Info?.Email,
+        Email = new EditField<string>(valueFunction: () => Entry.Info?.Email,
                                           stringToDataFunction: s => s);
 
-        Telephone = new EditField<string>(function: () => Entry.Info?.PhoneNumber,
+        Telephone = new EditField<string>(valueFunction: () => Entry.Info?.PhoneNumber,
                                           stringToDataFunction: s => s);
 
-        Company = new EditField<string>(function: () => Entry.Info?.Company,
+        Company = new EditField<string>(valueFunction: () => Entry.Info?.Company,
                                           stringToDataFunction: s => s);
       }
 
