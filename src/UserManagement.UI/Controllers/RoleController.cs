@@ -48,7 +48,7 @@ public class RoleController<TPermission> : IController where TPermission : BaseP
             return new ChangeRole(this.Entry.RoleID, this.Name.Value, perms);
         }
 
-        private class PermissionForm : ALBELOR.MUI.Form.Form
+        private class PermissionForm : Form
         {
             public BasePermission Permission { get; }
 
